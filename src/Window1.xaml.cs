@@ -821,9 +821,9 @@ namespace _9_patch
                 }
 
                 // Values above 1000 are clamped by the slider, and the box is then rewritten from
-                // the typed number.
+                // the value the slider holds.
                 brush_size.Value = brushSize;
-                tb_brushSize.Text = brushSize.ToString() + " px";
+                tb_brushSize.Text = brush_size.Value.ToString() + " px";
                 // Focus moves away from the text box so that bracket and Ctrl shortcuts reach the
                 // window again.
                 scrollViewer.Focus();
