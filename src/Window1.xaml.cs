@@ -391,9 +391,6 @@ namespace _9_patch
         /// </summary>
         private void AddPng(String source_uri)
         {
-            // The slider handler runs before the new file is added, so the zoom stored for the
-            // currently selected item is set back to 1.
-            png_slider.Value = 1;
             if (!source_uri.EndsWith(".png")) return;
 
             int i = 0;
