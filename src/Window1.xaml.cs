@@ -41,6 +41,7 @@ namespace _9_patch
             if (pngInfo.Count == 0) return;
 
             pngInfo[lb_png.SelectedIndex].pngSliderValue = png_slider.Value;
+            lb_pngInfo.Content = pngInfo[lb_png.SelectedIndex].fileInfo + png_slider.Value + "x";
 
             // The brush cursor spans brush size × zoom screen units, matching the run of flags a
             // click would set.
@@ -472,6 +473,7 @@ namespace _9_patch
                 imgPatchX.Background = imgPatchY.Background = imgPatchZ.Background = null;
                 imgPatchZ.Width = imgPatchZ.Height = imgPatchX.Width = imgPatchX.Height = imgPatchY.Width = imgPatchY.Height = 0;
                 lb_pngInfo.Content = "";
+                lb_itemscount.Content = "0";
             }
         }
 
@@ -531,7 +533,7 @@ namespace _9_patch
 
             int index = lb_png.SelectedIndex;
 
-            lb_pngInfo.Content = pngInfo[index].fileInfo;
+            lb_pngInfo.Content = pngInfo[index].fileInfo + png_slider.Value + "x";
             png_processing.Source = pngInfo[index].pngSource;
 
             PatchArea.Width = png_processing.Width = pngInfo[index].width * png_slider.Value;
