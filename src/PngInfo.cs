@@ -539,6 +539,18 @@ namespace _9_patch
                 save.Add(temp[i]);
             }
             //--------------------------------------------
+            //将IHDR与IDAT之间的其他块添加到List--旧的nptc块除外
+            for (int i = 33; i < k; i += this.getInt(orgFile, i) + 12)
+            {
+                if (this.getInt(orgFile, i + 4) != 0x6e705463)
+                {
+                    for (int n = i; n < i + this.getInt(orgFile, i) + 12; n++)
+                    {
+                        save.Add(orgFile[n]);
+                    }
+                }
+            }
+            //--------------------------------------------
             //将*.9文件的结尾部分添加到List--IDAT字节之后的数据
             for (int i = k; i < orgFile.Length; i++)
             {
