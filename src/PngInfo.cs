@@ -56,9 +56,8 @@ namespace _9_patch
             this.yDiv = new List<int>();
             this.padding = new int[4];
             this.filePath = Path;
-            FileStream imageStream = new FileStream(this.filePath, FileMode.Open, FileAccess.Read);
+            MemoryStream imageStream = new MemoryStream(File.ReadAllBytes(this.filePath));
             this.MyImage = new System.Drawing.Bitmap(imageStream);
-            imageStream.Close();
             this.fileName = Path.Substring(Path.LastIndexOf(@"\") + 1);
             FileInfo myInfo = new FileInfo(this.filePath);
             this.fileSize = myInfo.Length / 1024;

@@ -359,7 +359,7 @@ namespace _9_patch
                 String[] fileNames = dialog.FileNames;
                 foreach (String item in fileNames)
                 {
-                    if (item.EndsWith(".png"))
+                    if (item.EndsWith(".png", true, null))
                     {
                         AddPng(item);
                     }
@@ -374,12 +374,12 @@ namespace _9_patch
         /// </summary>
         private void lb_png_Drop_1(object sender, DragEventArgs e)
         {
-
+            if (!e.Data.GetDataPresent(DataFormats.FileDrop)) return;
             int num = ((Array)e.Data.GetData(DataFormats.FileDrop)).GetLength(0);
             for (int i = 0; i < num; i++)
             {
                 string fileName = ((Array)e.Data.GetData(DataFormats.FileDrop)).GetValue(i).ToString();
-                if (fileName.EndsWith(".png"))
+                if (fileName.EndsWith(".png", true, null))
                 {
                     AddPng(fileName);
                 }
@@ -392,7 +392,7 @@ namespace _9_patch
         /// </summary>
         private void AddPng(String source_uri)
         {
-            if (!source_uri.EndsWith(".png")) return;
+            if (!source_uri.EndsWith(".png", true, null)) return;
 
             int i = 0;
             // A file that is already in the list is only selected again and is never loaded twice.
