@@ -406,7 +406,16 @@ namespace _9_patch
             }
             if (i >= pngInfo.Count)
             {
-                PngInfo pngElement = new PngInfo(source_uri, lb_png);
+                PngInfo pngElement;
+                try
+                {
+                    pngElement = new PngInfo(source_uri, lb_png);
+                }
+                catch (ArgumentException)
+                {
+                    MessageBox.Show("无法读取图片：" + source_uri, "Nine-Patch Editor", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 pngInfo.Add(pngElement);
                 // Selecting the new item triggers lb_png_SelectionChanged, which loads its image
                 // and zoom. Files already carrying nine-patch markers are redrawn here as well.
