@@ -132,7 +132,6 @@ namespace _9_patch
             if (index >= 2)
             {
                 Xline.Margin = new Thickness(point.X, 0, 0, 0);
-                int horIndex = 0;
                 int verIndex = x / (int)png_slider.Value;
                 int startIndex = (verIndex >= pngInfo[lb_png.SelectedIndex].width) ? pngInfo[lb_png.SelectedIndex].width - 1 : verIndex;
 
@@ -145,7 +144,6 @@ namespace _9_patch
             else
             {
                 Yline.Margin = new Thickness(0, point.Y, 0, 0);
-                int verIndex = 0;
                 int horIndex = y / (int)png_slider.Value;
                 int startIndex = (horIndex >= pngInfo[lb_png.SelectedIndex].height) ? pngInfo[lb_png.SelectedIndex].height - 1 : horIndex;
 
@@ -191,7 +189,6 @@ namespace _9_patch
 
             if (index >= 2)
             {
-                horIndex = 0;
                 verIndex = x / (int)png_slider.Value;
                 int startIndex = (verIndex >= pngInfo[lb_png.SelectedIndex].width) ? pngInfo[lb_png.SelectedIndex].width - 1 : verIndex;
 
@@ -207,7 +204,6 @@ namespace _9_patch
             }
             else
             {
-                verIndex = 0;
                 horIndex = y / (int)png_slider.Value;
                 int startIndex = (horIndex >= pngInfo[lb_png.SelectedIndex].height) ? pngInfo[lb_png.SelectedIndex].height - 1 : horIndex ;
 
@@ -231,13 +227,7 @@ namespace _9_patch
             Xline.Margin = Yline.Margin = new Thickness(0);
             
 
-            Rectangle recT = recBrush_0;
-            Rectangle recR = recBrush_1;
-            Rectangle recL = recBrush_2;
-            Rectangle recD = recBrush_3;
-            Visibility visibility = Visibility.Collapsed;
-
-            recD.Visibility = recT.Visibility = recR.Visibility = recL.Visibility = visibility;
+            recBrush_0.Visibility = recBrush_1.Visibility = recBrush_2.Visibility = recBrush_3.Visibility = Visibility.Collapsed;
 
         }
 
@@ -262,7 +252,6 @@ namespace _9_patch
 
             if (index >= 2)
             {
-                horIndex = 0;
                 verIndex = x / (int)png_slider.Value;
                 int startIndex = (verIndex >= pngInfo[lb_png.SelectedIndex].width) ? pngInfo[lb_png.SelectedIndex].width - 1 : verIndex;
 
@@ -276,7 +265,6 @@ namespace _9_patch
             }
             else
             {
-                verIndex = 0;
                 horIndex = y / (int)png_slider.Value;
                 int startIndex = (horIndex >= pngInfo[lb_png.SelectedIndex].height) ? pngInfo[lb_png.SelectedIndex].height - 1 : horIndex;
 
