@@ -62,7 +62,6 @@ namespace _9_patch
             FileInfo myInfo = new FileInfo(this.filePath);
             this.fileSize = myInfo.Length / 1024;
             this.pngShow = new Image();
-            this.pngSource = new BitmapImage();
             this.pngSource = BitmapToBitmapImage(MyImage);
             this.width = pngSource.PixelWidth;
             this.height = pngSource.PixelHeight;
@@ -225,7 +224,6 @@ namespace _9_patch
             this.newMap = new Rectangle[tempyDiv.Count - 1, tempxDiv.Count - 1];
             mapFlag = new char[tempyDiv.Count - 1, tempxDiv.Count - 1];
             bool tempFlag = isY;
-            String result = "";
             for (int i = 0; i < tempyDiv.Count - 1; i++)
             {
                 bool tempFlag2 = isX;
@@ -254,9 +252,7 @@ namespace _9_patch
                         mapFlag[i, j] = 'Y';
                     }
                     tempFlag2 = !tempFlag2;
-                    result += this.mapFlag[i, j];
                 }
-                result += "\n";
                 tempFlag = !tempFlag;
             }
 
@@ -272,7 +268,7 @@ namespace _9_patch
                         sum += map[k, j].Width;
                     }
                 }
-                double dx = ((width * patchScale) - (width - sum)) * 1.0 / (sum * 1.0);
+                double dx = ((width * patchScale) - (width - sum)) / sum;
                 for (j = 0; j < tempxDiv.Count - 1; j++)
                 {
                     if (mapFlag[k, j] == 'Z' || mapFlag[k, j] == 'X')
@@ -316,7 +312,7 @@ namespace _9_patch
                         sum += map[i, k].Height;
                     }
                 }
-                double dy = ((height * patchScale) - (height - sum)) * 1.0 / (sum * 1.0);
+                double dy = ((height * patchScale) - (height - sum)) / sum;
                 for (i = 0; i < tempyDiv.Count - 1; i++)
                 {
                     if (mapFlag[i, k] == 'Z' || mapFlag[i, k] == 'Y')
@@ -443,12 +439,12 @@ namespace _9_patch
             this.addByte(temp, 0);
             for (int i = 0; i < xDiv.Count; i++)
             {
-                addByte(temp, (long)xDiv[i]);
+                addByte(temp, xDiv[i]);
             }
             //--------------------------------------------
             for (int i = 0; i < yDiv.Count; i++)
             {
-                this.addByte(temp, (long)yDiv[i]);
+                this.addByte(temp, yDiv[i]);
             }
             //--------------------------------------------
             for (int i = 0; i <= map.GetUpperBound(0); i++)//行
@@ -664,12 +660,11 @@ namespace _9_patch
         }
         public long checksum(byte[] buf, int off, int len)
         {
-            string hex = Convert.ToString(update_crc(buf, off, len) ^ 0xffffffff, 16);
             return update_crc(buf, off, len) ^ 0xffffffff;
         }
         private int getInt(byte[] data, int p)
         {
-            return ((data[p]) << 24) | ((data[p + 1]) << 16) | ((data[p + 2]) << 8) | (data[p + 3]);
+            return (data[p] << 24) | (data[p + 1] << 16) | (data[p + 2] << 8) | data[p + 3];
         }
 
         /// <summary>

@@ -329,7 +329,6 @@ namespace _9_patch
             pngInfo[lb_png.SelectedIndex].patchScale = preview_silder.Value;
 
             showPreview();
-            return; 
         }
 
         private void miOpen_Click(object sender, RoutedEventArgs e)
@@ -511,7 +510,7 @@ namespace _9_patch
         {
             if (lb_png.SelectedIndex < 0) return;
 
-            lb_itemscount.Content = (lb_png.Items.Count).ToString();
+            lb_itemscount.Content = lb_png.Items.Count.ToString();
             
             // Both sliders are restored before redrawing, because reDrawFlag and drawPatch read
             // the zoom from png_slider. Their change handlers write the same values back to this
@@ -796,7 +795,7 @@ namespace _9_patch
 
         private void tb_brushSize_KeyDown(object sender, KeyEventArgs e)
         {
-            String input = tb_brushSize.Text.ToString().Trim();
+            String input = tb_brushSize.Text.Trim();
             int brushSize = -1;
 
             if (e.Key == Key.Return)
@@ -805,7 +804,7 @@ namespace _9_patch
                 // number leaves brushSize at 0 and is rejected.
                 if (input.EndsWith("px", true, null))
                 {
-                    input = input.Substring(0, input.Length - 2); input.Trim();
+                    input = input.Substring(0, input.Length - 2);
                 }
                 int.TryParse(input, out brushSize);
                 if (brushSize <= 0)
