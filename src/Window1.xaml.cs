@@ -359,7 +359,7 @@ namespace _9_patch
         /// <summary>
         /// 拖拽添加png
         /// </summary>
-        private void lb_png_Drop_1(object sender, DragEventArgs e)
+        private void lb_png_Drop(object sender, DragEventArgs e)
         {
             if (!e.Data.GetDataPresent(DataFormats.FileDrop)) return;
             int num = ((Array)e.Data.GetData(DataFormats.FileDrop)).GetLength(0);
@@ -540,7 +540,7 @@ namespace _9_patch
         /// <summary>
         /// 批量保存图片
         /// </summary>
-        private void btn_checkFlag_Click(object sender, RoutedEventArgs e)
+        private void btn_saveAll_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog fileDialog = new System.Windows.Forms.FolderBrowserDialog();
 
@@ -908,7 +908,7 @@ namespace _9_patch
 
         }
 
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void mi_exit_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
